@@ -2,6 +2,7 @@ using System;
 using HostServices;
 using exnLib;
 using ILVSLib;
+using ILVSLib.Datastores;
 using Licensing;
 using Activatar;
 using System.Security;

@@ -3,6 +3,7 @@ using System.Linq;
 using HostServices;
 using exnLib;
 using ILVSLib;
+using ILVSLib.Datastores;
 using Licensing;
 using ILStandardLIB;
 using System.Security;
