@@ -82,8 +82,9 @@ namespace HostServices
         public DataTable LoadWBSMsrmntValues(Guid msrmntId, WBSItems items, string projId)
         {
             List<object> values = new List<object> { msrmntId.ToString(), projId };
+            values.AddRange(items.WorkItems.Select(id => id.ToString()));
             string sql = "select WBSItemId as Id, sum(\"Value\") as \"Value\" from MsrmntValues where WBSItemId in (" +
-                string.Join(",", items.WorkItems.Select(id => { values.Add(id.ToString()); return "@p" + (values.Count - 1); })) + ")";
+                string.Join(",", Enumerable.Range(2, items.WorkItems.Count).Select(i => "@p" + i)) + ")";
             if (msrmntId != Guid.Empty)
                 sql += " and MsrmntId = @p0";
             if (projId != null)
