@@ -126,6 +126,8 @@ namespace exnTests
             Save(OpenProject(new bzprcInterface(Host.Server + "Initial catalog=" + db + ";ProjId=7")));
             bzprcInterface bzprc = new bzprcInterface(Host.Server + "Initial catalog=" + db + ";CopyProject=1;OriginalId=7;NewId=9");
             Assert.Equal("8 \n", Host.Output(() => Assert.True(exn.Program.RunLicensed(bzprc))));
+            bzprcInterface noOriginal = new bzprcInterface(Host.Server + "Initial catalog=" + db + ";CopyProject=1;NewId=9");
+            Host.ClosingMessageBoxes(() => Assert.False(noOriginal.NonUICall()));
             Assert.Equal("1.5;2;3", string.Join(";", Host.Open(db).CreateAndLoadDatatable("v",
                 "select \"Value\" from MsrmntValues where ProjId = '9' order by 1").Rows.Cast<DataRow>().Select(r => r[0])));
             Assert.False(new bzprcInterface("CopyProject=0").NonUICall());

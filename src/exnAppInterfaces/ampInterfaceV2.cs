@@ -203,12 +203,18 @@ namespace exnAppInterfaces
                 if (msg != "")
                     ilLIB.MessageException(msg);
             }
-            ampSSProjectsHostServices ps = new ampSSProjectsHostServices(dsSpec);
-            ps.ImportProject(Guid.Empty, ilLIB.ReadToken("ProjId", Intfc.Param), ilLIB.ReadToken("ProjectFname", Intfc.Param));
-            if (needsInit)
-                exnServices.Terminate(true);
-            // NonUIReturn is sent after the import to tell the host the non-UI call is done.
-            AppSpec.ExnServiceSendMessage((uint)exnMessage.NonUIReturn, null);
+            try
+            {
+                ampSSProjectsHostServices ps = new ampSSProjectsHostServices(dsSpec);
+                ps.ImportProject(Guid.Empty, ilLIB.ReadToken("ProjId", Intfc.Param), ilLIB.ReadToken("ProjectFname", Intfc.Param));
+            }
+            finally
+            {
+                if (needsInit)
+                    exnServices.Terminate(true);
+                // NonUIReturn is sent after the import, failed or not, to tell the host the non-UI call is done.
+                AppSpec.ExnServiceSendMessage((uint)exnMessage.NonUIReturn, null);
+            }
         }
     }
 }

@@ -96,6 +96,7 @@ namespace exnAppInterfaces
             if (OriginalId * NewId == 0)
             {
                 ilLIB.MsgBox("OriginalId and/or NewId not given");
+                return false;
             }
             DatastoreSpec dsSpec = GetDsSpec();
             dsSpec.ServiceSpecificFlags = ilLIB.WriteToken("EstimateId", dsSpec.ServiceSpecificFlags, NewId.ToString(), ";");
@@ -108,13 +109,18 @@ namespace exnAppInterfaces
                     ilLIB.MessageException(s);
             }
 
-            bzprcProjectsHostServices hostServices = new bzprcProjectsHostServices(dsSpec);
-            hostServices.ImportProject(Guid.Empty, null, null);
+            try
+            {
+                bzprcProjectsHostServices hostServices = new bzprcProjectsHostServices(dsSpec);
+                hostServices.ImportProject(Guid.Empty, null, null);
+            }
+            finally
+            {
+                if (lclInitialized)
+                    exnLib.exnServices.Terminate(true);
 
-            if (lclInitialized) 
-                exnLib.exnServices.Terminate(true);
-
-            AppSpec.ExnServiceSendMessage(8, null);
+                AppSpec.ExnServiceSendMessage(8, null);
+            }
             return true;
         }
 

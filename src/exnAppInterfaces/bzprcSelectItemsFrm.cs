@@ -30,7 +30,8 @@ namespace exnAppInterfaces
 
         private void Init()
         {
-            m_LoadDataTimer = new Timer();
+            components = new System.ComponentModel.Container();
+            m_LoadDataTimer = new Timer(components);
             m_LoadDataTimer.Tick += new EventHandler(M_LoadDataTimer_Tick);
             m_LoadDataTimer.Interval = 150;
             m_LoadDataTimer.Enabled = false;
