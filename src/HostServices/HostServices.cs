@@ -54,6 +54,7 @@ namespace HostServices
     /// </summary>
     public class ProjectsHostServices
     {
+        protected const string SelectValues = "select MsrmntId, WBSItemId, \"Value\" from MsrmntValues";
         private const string InsertValue = "insert into MsrmntValues (MsrmntId, ProjId, WBSItemId, \"Value\") values (@p0, @p1, @p2, @p3)";
         protected DatastoreSpec m_DsSpec;
         private bool m_ValuesSaved = false;
@@ -110,7 +111,7 @@ namespace HostServices
         }
 
         /// <summary>
-        /// Stores the rows (MsrmntId, WBSItemId, Value) as the values of project projId, in place of those it had
+        /// Stores the rows of SelectValues as the values of project projId, in place of those it had
         /// </summary>
         protected void CopyValues(DataTable rows, string projId)
         {
@@ -142,7 +143,7 @@ namespace ampSSHost
             Datastore file = fileSpec.OpenDatastore();
             try
             {
-                CopyValues(file.CreateAndLoadDatatable("Values", "select MsrmntId, WBSItemId, \"Value\" from MsrmntValues"), projId);
+                CopyValues(file.CreateAndLoadDatatable("Values", SelectValues), projId);
             }
             finally
             {
@@ -196,7 +197,7 @@ namespace bzprcHost
         /// </summary>
         public void ImportProject(Guid msrmntId, string projId, string fname)
         {
-            CopyValues(Datastore.CreateAndLoadDatatable("Values", "select MsrmntId, WBSItemId, \"Value\" from MsrmntValues where ProjId = @p0",
+            CopyValues(Datastore.CreateAndLoadDatatable("Values", SelectValues + " where ProjId = @p0",
                 ilLIB.ReadToken("OriginalId", m_DsSpec.ServiceSpecificFlags, ";")), ProjId);
         }
     }
