@@ -119,7 +119,7 @@ namespace exnAppInterfaces
                 if (lclInitialized)
                     exnLib.exnServices.Terminate(true);
 
-                AppSpec.ExnServiceSendMessage(8, null);
+                AppSpec.ExnServiceSendMessage((uint)exnMessage.NonUIReturn, null);
             }
             return true;
         }

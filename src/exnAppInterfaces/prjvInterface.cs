@@ -98,7 +98,7 @@ namespace exnAppInterfaces
                 DataRow[] res = results.Select(string.Format("Id = '{0}'", row["WPGID"]));
                 string value = res.Length == 1 ? ilLIB.Num2Calc(res[0]["Value"].ToString()) : "0";
 
-                AppSpec.ExnServiceSendMessage(10, string.Format("{0}={1}", row["prjvCostCode"], value));
+                AppSpec.ExnServiceSendMessage((uint)exnMessage.SendValueToProject, string.Format("{0}={1}", row["prjvCostCode"], value));
             }
         }
     }
