@@ -62,8 +62,6 @@ namespace exnAppInterfaces
             string prm = Intfc.Param;
 
             DatastoreSpec dsSpec = new DatastoreSpec();
-
-            dsSpec = new DatastoreSpec();
             dsSpec.AppMode = ApplicationMode.PV; 
             dsSpec.ServerName = ilLIB.ReadToken("Data Source", prm, ";");
             dsSpec.DBName = ilLIB.ReadToken("Initial catalog", prm, ";");
