@@ -92,7 +92,7 @@ namespace exnAppInterfaces
             new DevExpress.XtraEditors.Controls.RadioGroupItem(null, "Master Structures", true, ((short)(2)))});
             this.rgSource.Size = new System.Drawing.Size(233, 22);
             this.rgSource.TabIndex = 2;
-            this.rgSource.SelectedIndexChanged += new System.EventHandler(this.radioGroup1_SelectedIndexChanged);
+            this.rgSource.SelectedIndexChanged += new System.EventHandler(this.rgSource_SelectedIndexChanged);
             // 
             // lclSearch
             // 

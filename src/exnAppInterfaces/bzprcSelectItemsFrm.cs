@@ -91,7 +91,7 @@ namespace exnAppInterfaces
                 m_LoadDataTimer.Enabled = true;
         }
 
-        private void radioGroup1_SelectedIndexChanged(object sender, EventArgs e)
+        private void rgSource_SelectedIndexChanged(object sender, EventArgs e)
         {
             ilUIUtils.AssignDataSource(xgcItems, LoadData());
             if (rgSource.SelectedIndex == 0)
