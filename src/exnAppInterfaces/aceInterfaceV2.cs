@@ -105,9 +105,9 @@ namespace exnAppInterfaces
             {
                 // A work package with no stored value, or with more than one match, is sent as 0
                 // rather than skipped.
-                DataRow[] filrtd = values.Select($"Id = '{aceWBS["WPGID"]}'");
+                DataRow[] filtered = values.Select($"Id = '{aceWBS["WPGID"]}'");
                 string val = "0";
-                if (filrtd.Length == 1) val = ilLIB.Num2Calc(filrtd[0]["Value"].ToString());
+                if (filtered.Length == 1) val = ilLIB.Num2Calc(filtered[0]["Value"].ToString());
                 // One message per interface row, formatted as hostId=value, e.g. "WP12=0.5".
                 AppSpec.ExnServiceSendMessage((uint)exnMessage.SendValueToProject, $"{aceWBS["aceWPId"]}={val}");
             }
